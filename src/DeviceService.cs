@@ -55,11 +55,11 @@ namespace Terminal.Sdk.Services
          try
          {
             // Sorting the formatted addresses makes the choice independent of enumeration order,
-            // e.g. "0A:1B:..." wins over "3C:4D:...". An interface with no hardware address gives
-            // "", which sorts first.
+            // e.g. "0A:1B:..." wins over "3C:4D:...".
             return NetworkInterface.GetAllNetworkInterfaces()
                .Where(nic => nic.OperationalStatus == OperationalStatus.Up && nic.NetworkInterfaceType != NetworkInterfaceType.Loopback)
                .Select(item => item.GetPhysicalAddress().GetAddressBytes().Select(address => address.ToString("X2")).ToArray())
+               .Where(item => item.Length > 0)
                .Select(item => string.Join(":", item))
                .OrderBy(item => item).FirstOrDefault();
          }

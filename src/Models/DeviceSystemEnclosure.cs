@@ -1,0 +1,12 @@
+namespace Terminal.Sdk.Models
+{
+   public class DeviceSystemEnclosure
+   {
+      public string Manufacturer { get; set; }
+      public string Model { get; set; }
+      public string LockPresent { get; set; }
+      public string SerialNumber { get; set; }
+      public string SMBIOSAssetTag { get; set; }
+      public string SecurityStatus { get; set; }
+   }
+}
