@@ -1,5 +1,4 @@
 // Stand-in for WMI (System.Management) off Windows: answers from the text files in the folder that WMI_REPOSITORY names.
-
 namespace System.Management
 {
    public class ManagementException : Exception
