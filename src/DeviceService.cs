@@ -47,8 +47,8 @@ namespace Terminal.Sdk.Services
       }
 
       /// <summary>
-      /// Returns null when no interface is up besides loopback, and string.Empty only when
-      /// enumeration throws.
+      /// Returns null when no interface with a hardware address is up besides loopback, and
+      /// string.Empty only when enumeration throws.
       /// </summary>
       public string TryGetMacAddress()
       {
@@ -175,7 +175,8 @@ namespace Terminal.Sdk.Services
          try
          {
             const string className = "Win32_Process";
-            var instances = new ManagementClass(className).GetInstances();
+            using var managementClass = new ManagementClass(className);
+            using var instances = managementClass.GetInstances();
             if (instances == null) return false;
             if (instances.Count <= 0) return false;
             return true;
@@ -203,9 +204,8 @@ namespace Terminal.Sdk.Services
          try
          {
             using var searcher = new ManagementObjectSearcher(querySelect);
-            // The enumerated result collection is not disposed here; only the searcher and the
-            // chosen object are.
-            using var managementObject = searcher.Get().OfType<ManagementObject>().FirstOrDefault();
+            using var collection = searcher.Get();
+            using var managementObject = collection.OfType<ManagementObject>().FirstOrDefault();
 #pragma warning disable CA1508
             if(managementObject != null)
             {
@@ -249,7 +249,7 @@ namespace Terminal.Sdk.Services
       {
          try
          {
-            using var stream = File.Open(ContextFile, FileMode.Open);
+            using var stream = File.Open(ContextFile, FileMode.Open, FileAccess.Read, FileShare.Read);
             using var binaryReader = new BinaryReader(stream);
             return new DeviceContext
             {

@@ -1,7 +1,7 @@
 // Stand-in for WMI (System.Management) off Windows: answers from the text files in the folder that WMI_REPOSITORY names.
 namespace System.Management
 {
-   public class ManagementClass
+   public class ManagementClass : IDisposable
    {
       private readonly string _className;
 
@@ -11,5 +11,9 @@ namespace System.Management
       }
 
       public ManagementObjectCollection GetInstances() => new ManagementObjectCollection(_className);
+
+      public void Dispose()
+      {
+      }
    }
 }

@@ -36,6 +36,11 @@ namespace Terminal.Sdk.Tests
          Assert.NotEqual(Guid.Empty, first);
          Assert.Equal(first.ToByteArray(), File.ReadAllBytes(ContextFile));
          Assert.Equal(first, _service.TryGetDeviceGuid());
+         using (File.OpenRead(ContextFile))
+         {
+            Assert.Equal(first, _service.TryGetDeviceGuid());
+         }
+         Assert.Equal(first.ToByteArray(), File.ReadAllBytes(ContextFile));
       }
 
       [Fact]
