@@ -27,8 +27,9 @@ namespace Terminal.Sdk.Extensions
             }
             else
             {
-               // rwxrwxrwx (0777)
-               File.SetUnixFileMode(path, (UnixFileMode)0b111_111_111);
+               File.SetUnixFileMode(path, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute
+                  | UnixFileMode.GroupRead | UnixFileMode.GroupWrite | UnixFileMode.GroupExecute
+                  | UnixFileMode.OtherRead | UnixFileMode.OtherWrite | UnixFileMode.OtherExecute);
             }
             return true;
          }
